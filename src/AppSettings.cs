@@ -130,6 +130,7 @@ namespace LaunchContextWindow
                 CweSize = (ConversationWindowExtensionSize)Properties.Settings.Default.CWESize;
                 AutoAcceptChats = Properties.Settings.Default.AutoAcceptsChats;
                 QueueCheckInterval = Properties.Settings.Default.QueueCheckInterval;
+                UseContextWindow = Properties.Settings.Default.UseContextWindow;
                 ReplacePrompt = Properties.Settings.Default.ReplacePrompt;
                 EnableSound = Properties.Settings.Default.PlaySound;
             } catch (System.Exception ex) {
