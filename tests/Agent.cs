@@ -16,7 +16,8 @@ namespace LaunchContextWindow.Tests
 {
     /// <summary>
     /// The program as Main joins it: the Lync stand-in's client got and hooked by AgentExtensionApp,
-    /// the Chime server stand-in answering from a queues file, and what the stand-ins print.
+    /// the Chime server stand-in answering from a queues file, and what the stand-ins print. Each test
+    /// class starts them, once, with its first Clear().
     /// </summary>
     internal static class Agent
     {
@@ -38,7 +39,9 @@ namespace LaunchContextWindow.Tests
             socket.Start();
             string port = ((IPEndPoint) socket.LocalEndpoint).Port.ToString();
             socket.Stop();
-            new Thread(() => ChimeServer.Program.Main(new[] { port, QueuesFile })) { IsBackground = true }.Start();
+            // Only locals in the server's thread: a static of this class would wait for this constructor.
+            var arguments = new[] { port, QueuesFile };
+            new Thread(() => ChimeServer.Program.Main(arguments)) { IsBackground = true }.Start();
             Server = "http://127.0.0.1:" + port;
             WaitFor(Server);
 

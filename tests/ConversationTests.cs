@@ -10,6 +10,7 @@ namespace LaunchContextWindow.Tests
     {
         public ConversationTests()
         {
+            Agent.Clear();
             CweRegistrations.CheckQueueMemberships(null, null);
             Agent.Clear();
         }

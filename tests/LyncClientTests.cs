@@ -6,6 +6,11 @@ namespace LaunchContextWindow.Tests
 {
     public class LyncClientTests
     {
+        public LyncClientTests()
+        {
+            Agent.Clear();
+        }
+
         [Fact]
         public void SignOutClearsTheQueuesAndRegistrationsAndSignInBringsThemBack()
         {

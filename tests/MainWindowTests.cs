@@ -7,6 +7,11 @@ namespace LaunchContextWindow.Tests
 {
     public class MainWindowTests
     {
+        public MainWindowTests()
+        {
+            Agent.Clear();
+        }
+
         private static string CheckServer(ChimeAgentApp window, string address)
         {
             Agent.Find<TextBox>(window, "serverTextBox").Text = address;

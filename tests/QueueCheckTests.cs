@@ -9,6 +9,7 @@ namespace LaunchContextWindow.Tests
         [Fact]
         public void RegistersOneExtensionPerSipQueueOfTheAgentAndRemovesWhatTheServerDrops()
         {
+            Agent.Clear();
             CweRegistrations.ClearRegistrations();
             AppSettings.CweSize = ConversationWindowExtensionSize.Small;
             Agent.Clear();
