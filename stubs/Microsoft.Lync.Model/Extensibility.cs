@@ -63,10 +63,11 @@ namespace Microsoft.Lync.Model.Extensibility
 
         public void EndOpenExtensibilityWindow(IAsyncResult result)
         {
+            string applicationId = ((Task<string>) result).Result;
             ApplicationRegistration registration;
-            if (!ApplicationRegistration.Registered.TryGetValue(((Task<string>) result).Result, out registration))
+            if (!ApplicationRegistration.Registered.TryGetValue(applicationId, out registration))
             {
-                throw new InvalidOperationException("Application not registered: " + ((Task<string>) result).Result);
+                throw new InvalidOperationException("Application not registered: " + applicationId);
             }
             registration.Print("extensibility window opened in '" + _subject + "':");
         }
