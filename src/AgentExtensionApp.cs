@@ -43,6 +43,7 @@ namespace LaunchContextWindow
 
         private static System.Timers.Timer queueCheckTimer;
         private static System.Timers.Timer lyncCheckTimer;
+        private static Mutex singleInstanceMutex;
 
         private static ChimeAgentApp Form;
 
@@ -302,7 +303,7 @@ namespace LaunchContextWindow
                 return true; // Can't get token --> another instance must be running
             }
 
-            GC.KeepAlive(m);
+            singleInstanceMutex = m;
 
             return false;
         }
