@@ -274,6 +274,9 @@ namespace LaunchContextWindow
             LyncClient.StateChanged += LyncClientOnStateChanged;
 
             Automation = LyncClient.GetAutomation();
+
+            LyncClient.ConversationManager.ConversationAdded +=
+                ConversationHandler.OnConversationAdded;
             Log.Info("AgentExtension:GetLyncClient - Got client");
             return true;
         }
