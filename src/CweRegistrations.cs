@@ -40,7 +40,9 @@ namespace LaunchContextWindow
                 return;
             }
 
-            IEnumerable<string> queuesToAdd = latestQueueUris.Except(AppSettings.QueueUris);
+            // A known queue whose registration failed is added again
+            IEnumerable<string> queuesToAdd =
+                latestQueueUris.Except(AppSettings.QueueUris.Where(u => Registrations.ContainsKey(u.ToLowerInvariant())));
 
             IEnumerable<string> queuesToRemove = AppSettings.QueueUris.Except(latestQueueUris);
 
