@@ -209,6 +209,7 @@ namespace LaunchContextWindow
                     rk.SetValue("Name", "Chime Agent Dashboard", RegistryValueKind.String);
 
                     AddAdditionalTabKeys(parentKey);
+                    rk.Close();
                 }
             }
             catch (Exception ex)
@@ -226,6 +227,7 @@ namespace LaunchContextWindow
                     RegistryKey subkeyCheck = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(parentKey + AdditionalTabGuids[index]);
                     if (subkeyCheck != null)
                     {
+                        subkeyCheck.Close();
                         continue;
                     }
                     RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(parentKey + AdditionalTabGuids[index]);
@@ -236,6 +238,7 @@ namespace LaunchContextWindow
                         rk.SetValue("InternalUrl", @"%AppData%", RegistryValueKind.String);
                         rk.SetValue("ExternalUrl", @"%AppData%", RegistryValueKind.String);
                         rk.SetValue("Name", "Chime Context Tab " + index, RegistryValueKind.String);
+                        rk.Close();
                     }
                 }
                 catch (Exception ex)

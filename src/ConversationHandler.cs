@@ -140,10 +140,14 @@ namespace LaunchContextWindow
             {
                 string source = c.Properties[ConversationProperty.Subject].ToString();
 
-                DialogResult result = new ConfirmDialog(source, messages, c)
-                                      {
-                                          TopMost = true
-                                      }.ShowDialog();
+                DialogResult result;
+                using (var dialog = new ConfirmDialog(source, messages, c)
+                                    {
+                                        TopMost = true
+                                    })
+                {
+                    result = dialog.ShowDialog();
+                }
 
                 Func<Task> cleanup = () => Task.Delay(TimeSpan.FromSeconds(2))
                                                .ContinueWith(task =>
