@@ -220,15 +220,15 @@ namespace LaunchContextWindow
                 NativeMethods.BringWindowToTop(cw.Handle);
                 Log.Info("Got conversation window");
 
-                cw.StateChanged += (sender1, changedEventArgs1) =>
+                cw.StateChanged += (sender, args) =>
                                    {
                                        try
                                        {
                                            Log.DebugFormat("CW {0} -> {1}",
-                                                           changedEventArgs1.OldState,
-                                                           changedEventArgs1.NewState);
+                                                           args.OldState,
+                                                           args.NewState);
 
-                                           if (changedEventArgs1.NewState !=
+                                           if (args.NewState !=
                                                ConversationWindowState.Visible)
                                            {
                                                return;
@@ -294,7 +294,7 @@ namespace LaunchContextWindow
 
         private static bool NotAChimeQueue(Contact inviter)
         {
-            if (!(inviter is Contact))
+            if (inviter == null)
             {
                 Log.Error("inviter is null!");
                 return true;
