@@ -16,9 +16,6 @@ namespace LaunchContextWindow
         private static string _chimeServer = "http://chime.example/Chime";
         private static ConversationWindowExtensionSize _cweSize = ConversationWindowExtensionSize.Large;
         private static bool _autoAcceptChats = true;
-        /// <summary>
-        /// 300000 ms = 5 × 60 × 1000.
-        /// </summary>
         private static int _queueCheckInterval = 300000; // 5 min in ms
         private static bool _useContextWindow = true;
         private static bool _replacePrompt = true;
